@@ -10,7 +10,7 @@ namespace Tools
 		/// <summary>
 		/// Power-ups select the attribute to change by these values.
 		/// </summary>
-		HitForceY, HitForceXZ, HitForceDivider, MoveForce
+		HitForceY, HitForceXZ, HitForceDivider, MoveForce, RotationForce, Mass, Drag
 	}
 
 	/// <summary>
