@@ -67,7 +67,7 @@ namespace UnityEngine
 		{
 			Rect r = Screen(position);
 			if (Event.current.type == EventType.Repaint)
-				Engine.Drawn.Add(new DrawnControl { Kind = kind, Rect = r, Text = text ?? string.Empty, Enabled = enabled, Color = color });
+				Engine.Drawn.Add(new DrawnControl { Kind = kind, Rect = r, Text = text ?? string.Empty, Skin = skin != null ? skin.name : null, Enabled = enabled, Color = color });
 			return r;
 		}
 
