@@ -312,9 +312,11 @@ public class Game : MonoBehaviour
 				GUI.skin = FullscreenButtonSkin;
 				if (GUI.Button(r_Fullscreen, string.Empty))
 				{
-					// 1440p fullscreen
+					// 1440p fullscreen, 800x450 windowed
 					if (!Screen.fullScreen)
 						Screen.SetResolution(2560, 1440, true);
+					else
+						Screen.SetResolution(800, 450, false);
 					InitializeGUIElements();
 				}
 				if (showSoundSlider)
@@ -629,7 +631,8 @@ public class Game : MonoBehaviour
 	void OnTimeOver()
 	{
 		gameIsOver = true;
-		CancelInvoke("SpawnPowerup");
+		foreach (PowerupSpawn spawn in PowerupSpawns)
+			spawn.CancelPowerupSpawn();
 		StopCountdown();
 		StopAllCoroutines();
 
