@@ -69,7 +69,6 @@ namespace UnityEngine
 		}
 
 		public void SetTexture(int nameID, Texture value) { textures[nameID] = value; }
-		public Texture mainTexture { get { Texture t; return textures.TryGetValue(0, out t) ? t : null; } }
 	}
 
 	public class Renderer : Component
@@ -114,8 +113,7 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool emit { get; set; }
-		public int emitted { get; private set; }
-		public void Emit() { emit = true; emitted++; }
+		public void Emit() { emit = true; }
 	}
 
 	public class AudioClip : Object
