@@ -295,11 +295,9 @@ namespace UnityEngine
 				map[c] = n;
 			}
 			foreach (Transform child in source.transform.children)
-				((GameObject)Clone(child.gameObject, map)).transform.SetParentKeepLocal(copy.transform);
+				CloneTree(child.gameObject, map).transform.SetParentKeepLocal(copy.transform);
 			return copy;
 		}
-
-		static Object Clone(GameObject child, Dictionary<Object, Object> map) { return CloneTree(child, map); }
 
 		static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
 		{
