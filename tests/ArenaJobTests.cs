@@ -12,11 +12,7 @@ public class ArenaJobTests
 	[Fact]
 	public void Job15_Start_SpawnsPlayersFadesInCountsDownThenActs()
 	{
-		Play.Menu();
-		Play.Click("PLAY");
-		Engine.Run(2.5f);
-		Play.Click("GO");
-		Engine.Run(2.5f);
+		Play.ToPlayerSelection();
 		Material[] colours = Object.FindObjectOfType<MenuGUI>().PlayerStandardMaterials;
 		Play.Click("PLAY!");
 		while (Object.FindObjectOfType<Game>() == null) Engine.Frame();

@@ -278,7 +278,7 @@ public class MenuJobTests
 	[Fact]
 	public void Job13_SavedSettings_ComeBackWhenTheMenuStartsAgain()
 	{
-		Play.Menu(() =>
+		Play.ToPlayerSelection(() =>
 		{
 			PlayerPrefs.SetString("Key_P0", ((int)KeyCode.K).ToString());
 			PlayerPrefs.SetString("Key_P2", ((int)KeyCode.K).ToString());
@@ -288,10 +288,6 @@ public class MenuJobTests
 			PlayerPrefs.SetInt("GameTime", 90);
 			PlayerPrefs.SetInt("RespawnTime", 4);
 		});
-		Play.Click("PLAY");
-		Engine.Run(2.5f);
-		Play.Click("GO");
-		Engine.Run(2.5f);
 		DrawnControl[] buttons = Play.Skinned("Keys");
 		Assert.Equal(new[] { "K", "L", "<color=red>None</color>" }, new[] { buttons[0].Text, buttons[2].Text, buttons[4].Text });
 		Assert.Equal(Object.FindObjectOfType<MenuGUI>().PlayerStandardMaterials[5].color, buttons[1].Color);

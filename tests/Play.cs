@@ -35,9 +35,9 @@ static class Play
 
 	public static void Press(KeyCode key) { Engine.KeyDown(key); Engine.Frame(); Engine.KeyUp(key); Engine.Frame(); }
 
-	public static void ToPlayerSelection()
+	public static void ToPlayerSelection(System.Action savedSettings = null)
 	{
-		Menu();
+		Menu(savedSettings);
 		Click("PLAY");
 		Engine.Run(2.5f);
 		Click("GO");
@@ -47,11 +47,7 @@ static class Play
 	/// <summary>Through the menu into arena 1 with the default keys, up to the end of the countdown.</summary>
 	public static Game StartGame(int gameTime = 60)
 	{
-		Menu(() => PlayerPrefs.SetInt("GameTime", gameTime));
-		Click("PLAY");
-		Engine.Run(2.5f);
-		Click("GO");
-		Engine.Run(2.5f);
+		ToPlayerSelection(() => PlayerPrefs.SetInt("GameTime", gameTime));
 		Click("PLAY!");
 		Engine.Run(6f);
 		return Object.FindObjectOfType<Game>();

@@ -92,17 +92,11 @@ public class PowerupJobTests
 		Engine.Run(3f);
 		Play.Take(game, "DoubleHitForce", P(game, 0));
 		Engine.Run(0.5f);
-		Instantiate(game, "Slap", P(game, 0));
-		Engine.Frame();
+		Play.Take(game, "Slap", P(game, 0));
 		float expected = 160f * 0.7f * 0.02f / P(game, 1).Comp_RigidBody.mass;
 		Assert.InRange(P(game, 1).Comp_RigidBody.velocity.y, expected * 0.9f, expected);
 		Assert.Null(P(game, 1).hingeJoint);
 		Assert.Equal(0f, P(game, 0).Comp_RigidBody.velocity.y);
-	}
-
-	static void Instantiate(Game game, string name, Player player)
-	{
-		Object.Instantiate(game.PowerupPrefabs.First(p => p.name == name), player.Comp_Transform.position, Quaternion.identity);
 	}
 
 	[Fact]
