@@ -20,13 +20,28 @@ class Program
 			string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0 || words[0].StartsWith("#")) continue;
 			Console.WriteLine("> " + line.Trim());
-			switch (words[0])
+			string command = words[0];
+			if (command != "down" && command != "up" && command != "click" && command != "wait")
 			{
-				case "down": Engine.KeyDown(Key(words[1])); Engine.Frame(); break;
-				case "up": Engine.KeyUp(Key(words[1])); Engine.Frame(); break;
-				case "click": Engine.Click(float.Parse(words[1]), float.Parse(words[2])); Engine.Frame(); break;
-				case "wait": Engine.Run(float.Parse(words[1])); break;
-				default: Console.WriteLine("unknown command: " + words[0]); continue;
+				Console.WriteLine("unknown command: " + command);
+				continue;
+			}
+			KeyCode key = KeyCode.None;
+			float x = 0f, y = 0f;
+			bool read = command == "click" ? words.Length >= 3 && Number(words[1], out x) && Number(words[2], out y)
+				: command == "wait" ? words.Length >= 2 && Number(words[1], out x)
+				: words.Length >= 2 && Enum.TryParse(words[1], true, out key) && Enum.IsDefined(typeof(KeyCode), key);
+			if (!read)
+			{
+				Console.WriteLine("cannot read, skipped: " + line.Trim());
+				continue;
+			}
+			switch (command)
+			{
+				case "down": Engine.KeyDown(key); Engine.Frame(); break;
+				case "up": Engine.KeyUp(key); Engine.Frame(); break;
+				case "click": Engine.Click(x, y); Engine.Frame(); break;
+				default: Engine.Run(x); break;
 			}
 			foreach (DrawnControl control in Engine.Drawn)
 				if (control.Kind != "Texture" || control.Color.a > 0f)
@@ -34,5 +49,5 @@ class Program
 		}
 	}
 
-	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
+	static bool Number(string text, out float value) { return float.TryParse(text, out value); }
 }
