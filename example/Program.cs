@@ -21,16 +21,16 @@ class Program
 			if (words.Length == 0 || words[0].StartsWith("#")) continue;
 			Console.WriteLine("> " + line.Trim());
 			string command = words[0];
-			if (command != "down" && command != "up" && command != "click" && command != "wait")
-			{
-				Console.WriteLine("unknown command: " + command);
-				continue;
-			}
 			KeyCode key = KeyCode.None;
 			float x = 0f, y = 0f;
-			bool read = command == "click" ? words.Length >= 3 && Number(words[1], out x) && Number(words[2], out y)
-				: command == "wait" ? words.Length >= 2 && Number(words[1], out x)
-				: words.Length >= 2 && Enum.TryParse(words[1], true, out key) && Enum.IsDefined(typeof(KeyCode), key);
+			bool read;
+			switch (command)
+			{
+				case "down": case "up": read = words.Length >= 2 && Enum.TryParse(words[1], true, out key) && Enum.IsDefined(typeof(KeyCode), key); break;
+				case "click": read = words.Length >= 3 && Number(words[1], out x) && Number(words[2], out y); break;
+				case "wait": read = words.Length >= 2 && Number(words[1], out x); break;
+				default: Console.WriteLine("unknown command: " + command); continue;
+			}
 			if (!read)
 			{
 				Console.WriteLine("cannot read, skipped: " + line.Trim());
