@@ -25,6 +25,7 @@ public class DirectionMarker : MonoBehaviour {
 	private float screenRatioHtW;
 	private float screenRatioWtH;
 	private float lastWidth;
+	private float lastHeight;
 	
 	
 	void Start()
@@ -39,6 +40,7 @@ public class DirectionMarker : MonoBehaviour {
 			
 			comp_Arena = GameObject.FindGameObjectWithTag("Arena");
 			lastWidth = Screen.width;
+			lastHeight = Screen.height;
 			screenRatioHtW = (float)Screen.height / (float)Screen.width;
 			screenRatioWtH = (float)Screen.width / (float)Screen.height;
 			
@@ -49,13 +51,13 @@ public class DirectionMarker : MonoBehaviour {
 	// Update is called once per frame
 	void Update () 
 	{
-			// Ratios are refreshed only on width change, so a height-only resize keeps stale
-			// values.
-			if(lastWidth != Screen.width)
+			// Ratios are refreshed whenever the width or the height changes.
+			if(lastWidth != Screen.width || lastHeight != Screen.height)
 			{
 				screenRatioHtW = (float)Screen.height / (float)Screen.width;
 				screenRatioWtH = (float)Screen.width / (float)Screen.height;
 				lastWidth = Screen.width;
+				lastHeight = Screen.height;
 			}
 		
 			// The marker shows only while the tester renderer is off every camera.

@@ -327,7 +327,7 @@ public class MenuGUI : MonoBehaviour
                 // While credits are shown, every main menu control behind them is disabled. The
                 // line that restores guiEnabled comes before the credits panel, so its hide button
                 // stays usable.
-                GUI.enabled = !showCredits;
+                GUI.enabled = guiEnabled && !showCredits;
                 if (!testKeys)
                 {
                     GUI.skin = MenuGameNameLabelSkin;
@@ -763,7 +763,7 @@ public class MenuGUI : MonoBehaviour
                 
                 // This edits the shared material asset, so every user of that colour's material
                 // sees the texture.
-                PlayerStandardMaterials[currentColorID].SetTexture(0, PowerLevel0Textures[currentColorID]);
+                PlayerStandardMaterials[currentColorID].SetTexture("_MainTex", PowerLevel0Textures[currentColorID]);
 
                 players[playerID].GetComponent<MeshRenderer>().sharedMaterial = PlayerStandardMaterials[currentColorID];
                 players[playerID].transform.FindChild("DirectionIndicator").GetComponent<MeshRenderer>().sharedMaterial = DirectionIndicatorMaterials[currentColorID];

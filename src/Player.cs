@@ -233,7 +233,7 @@ public class Player : MonoBehaviour
         // AfterPushedTimeToSafety.
         if (collision.collider.tag == playerTag && isGrounded && !spawnProtected) //if grounded and hit, we're considered hit for the time of AfterHitTimeToSafety after we touch the ground.
         {
-            StartCoroutine(TimedWasHitByCancel(AfterPushedTimeToSafety));   //if hit while falling, but before hitting the ground - effectively we're in the air until we touch the ground again
+            StartCoroutine("TimedWasHitByCancel", AfterPushedTimeToSafety);   //if hit while falling, but before hitting the ground - effectively we're in the air until we touch the ground again
         }
         else if (collision.collider.tag == arenaTag)
         {
@@ -267,7 +267,7 @@ public class Player : MonoBehaviour
             powerLevel = currentPowerLevel;
             // This writes to the shared material, but Awake gives each player its own copy, so
             // other players keep their textures.
-            Comp_MeshRenderer.sharedMaterial.SetTexture(0, PowerLevelTextures[currentPowerLevel]);
+            Comp_MeshRenderer.sharedMaterial.SetTexture("_MainTex", PowerLevelTextures[currentPowerLevel]);
         }
     }
 
@@ -595,7 +595,7 @@ public class Player : MonoBehaviour
                     Comp_MeshRenderer.sharedMaterial = PlayerMaterials[1];
                     Comp_DI_MeshRenderer.sharedMaterial = DirectionIndicatorMaterials[1];
                     Comp_ShadowProjector.enabled = false; //to make it look more like darkness
-                    UpdatePowerLevel();
+                    UpdatePowerLevel(true);
                     break;
                 case Powerup.SpawnProtection:
                     Comp_SpawnProtectionMarker.Enable(true);
@@ -682,7 +682,7 @@ public class Player : MonoBehaviour
                 {
                     Comp_MeshRenderer.sharedMaterial.color = new Color(1, 1, 1, 1);
                     Comp_MeshRenderer.sharedMaterial = PlayerMaterials[0];
-                    UpdatePowerLevel();
+                    UpdatePowerLevel(true);
                 }
                 break;
             case Powerup.Darkness:
@@ -734,7 +734,7 @@ public class Player : MonoBehaviour
                 gameObject.layer = 8;
                 Comp_MeshRenderer.sharedMaterial.color = new Color(1, 1, 1, 1);
                 Comp_MeshRenderer.sharedMaterial = PlayerMaterials[0];
-                UpdatePowerLevel();
+                UpdatePowerLevel(true);
                 break;
             case Powerup.Darkness:
                 Comp_MeshRenderer.sharedMaterial.color = new Color(1, 1, 1, 1);
@@ -786,7 +786,7 @@ public class Player : MonoBehaviour
         if (!isMoving && !jointed && !pendingJointUp && collider.tag == "Arena" && collider.rigidbody != null)
         {
             pendingJointUp = true;
-            StartCoroutine(TimedJointUp(collider.rigidbody));
+            StartCoroutine("TimedJointUp", collider.rigidbody);
         }
     }
 
@@ -833,7 +833,7 @@ public class Player : MonoBehaviour
         {
             jointed = false;
             Destroy(hingeJoint);
-            StopCoroutine("TimedJoinUp");
+            StopCoroutine("TimedJointUp");
             pendingJointUp = false;
             if (DBJointUnjoint)
             {
@@ -844,8 +844,7 @@ public class Player : MonoBehaviour
 
     public void OnBeingHit()
     {
-        // The cancel timer is stopped by name, but it is started with an IEnumerator, so it may
-        // keep running.
+        // Both cancel timers are started by name, so a new hit stops whichever is running.
         StopCoroutine("TimedWasHitByCancel");
         isGrounded = false; //when we leave the floor we're in air - obviously, but if we're hit and pushed while on the floor - we don't want to be considered being hit by the person that pushed us as soon as we reach floor (AfterPushedTimeToSafety is used in this case, so we're counter-floated)
     }
@@ -857,7 +856,7 @@ public class Player : MonoBehaviour
         {
             // The hit stays credited for AfterHitTimeToSafety after landing; after that the next
             // fall counts as self-inflicted.
-            StartCoroutine(TimedWasHitByCancel(AfterHitTimeToSafety));
+            StartCoroutine("TimedWasHitByCancel", AfterHitTimeToSafety);
         }
 
         if (DBGrounded)
@@ -1006,6 +1005,7 @@ public class Player : MonoBehaviour
 
         //so all materials are not shared
         Comp_MeshRenderer.sharedMaterial = new Material(Comp_MeshRenderer.sharedMaterial);
+        PlayerMaterials[0] = Comp_MeshRenderer.sharedMaterial;
         Color color = Comp_MeshRenderer.sharedMaterial.color;
         color.a = 1;
         Comp_MeshRenderer.sharedMaterial.color = color;

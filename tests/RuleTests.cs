@@ -56,6 +56,7 @@ public class RuleTests
 	{
 		Game game = Play.StartGame();
 		Assert.Equal(new[] { 0, 1 }, game.Players.Select(p => p.PlayerInfo.ID));
+		Assert.Equal(2, PlayerInfo.GetNumberOfPlayers());
 		Play.Press(KeyCode.Return);
 		Engine.Run(3f);
 		Play.Click("Player Settings");
@@ -63,7 +64,7 @@ public class RuleTests
 		Play.Click("PLAY!");
 		Engine.Run(2f);
 		Assert.Equal(new[] { 0, 1 }, Object.FindObjectOfType<Game>().Players.Select(p => p.PlayerInfo.ID));
-		Assert.Equal(new[] { "1", "LCtrl", "KP +", "Left", "\"", "<color=red>None</color>", "Space" },
+		Assert.Equal(new[] { "1", "LCtrl", "KP +", "Left", "'", "<color=red>None</color>", "Space" },
 			new[] { KeyCode.Alpha1, KeyCode.LeftControl, KeyCode.KeypadPlus, KeyCode.LeftArrow, KeyCode.Quote, KeyCode.None, KeyCode.Space }.Select(PlayerInfo.KeyCodeToString));
 	}
 

@@ -16,7 +16,7 @@ namespace Tools
 		/// <summary>
 		/// Number of players in scene
 		/// </summary>
-		private static int numberOfPlayers = 1;
+		private static int numberOfPlayers = 0;
 
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace Tools
 				case KeyCode.Comma: 		return ",";
 				case KeyCode.Period: 		return ".";
 				case KeyCode.Slash: 		return "/";
-				case KeyCode.Quote: 		return "\"";
+				case KeyCode.Quote: 		return "'";
 				case KeyCode.Semicolon: 	return ";";
 				case KeyCode.RightBracket: 	return "]";
 				case KeyCode.LeftBracket: 	return "[";
@@ -225,9 +225,9 @@ namespace Tools
 		/// <returns>A new player ID.</returns>
 		private int GetNewID()
 		{
-			// Post-increment returns the old count, minus one: with count 1, the ID is 0 and the
-			// count becomes 2.
-			return numberOfPlayers++ - 1;
+			// Post-increment returns the old count: with count 0, the ID is 0 and the count
+			// becomes 1.
+			return numberOfPlayers++;
 		}
 
 		/// <summary>

@@ -57,7 +57,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
+		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		public Color color { get; set; } = Color.white;
 
 		public Material(Shader shader) { name = shader.name; }
@@ -65,10 +65,10 @@ namespace UnityEngine
 		{
 			name = source.name;
 			color = source.color;
-			foreach (KeyValuePair<int, Texture> t in source.textures) textures[t.Key] = t.Value;
+			foreach (KeyValuePair<string, Texture> t in source.textures) textures[t.Key] = t.Value;
 		}
 
-		public void SetTexture(int nameID, Texture value) { textures[nameID] = value; }
+		public void SetTexture(string propertyName, Texture value) { textures[propertyName] = value; }
 	}
 
 	public class Renderer : Component
