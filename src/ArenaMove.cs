@@ -15,7 +15,7 @@ public class ArenaMove : MonoBehaviour {
 		angle = Mathf.LerpAngle(angle, angle + 1, 0.2f);
 		// Eases 0.5% of the way toward a point on a radius-2 circle, so the arena trails its
 		// target.
-		Vector3 nextPos = Vector3.Lerp(transform.position, new Vector3(radius * Mathf.Cos(angle * 0.0174532924f), 0.0f, radius * Mathf.Sin(angle * 0.0174532924f)), 0.005f);
+		Vector3 nextPos = Vector3.Lerp(transform.position, new Vector3(radius * Mathf.Cos(angle * Mathf.Deg2Rad), 0.0f, radius * Mathf.Sin(angle * Mathf.Deg2Rad)), 0.005f);
 		rigidbody.MovePosition(nextPos);
 
 	}

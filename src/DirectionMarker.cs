@@ -91,7 +91,7 @@ public class DirectionMarker : MonoBehaviour {
 					else{
 						// Top edge: x shifts by cotangent scaled by height/width, e.g. 45 degrees
 						// on 16:9 gives about 0.78.
-						viewPort2D.x = 0.5f + 0.5f * screenRatioHtW / Mathf.Tan(viewPortAngle*0.0174532924f);
+						viewPort2D.x = 0.5f + 0.5f * screenRatioHtW / Mathf.Tan(viewPortAngle*Mathf.Deg2Rad);
 						// Clamps keep the marker just inside the screen edges.
 						viewPort2D.x = Mathf.Clamp(viewPort2D.x , 0.023f, 0.978f);
 					}
@@ -104,7 +104,7 @@ public class DirectionMarker : MonoBehaviour {
 						viewPort2D.y = 0.5f;
 					}
 					else{
-						viewPort2D.y = 0.5f + -0.5f * screenRatioWtH * Mathf.Tan(viewPortAngle*0.0174532924f);
+						viewPort2D.y = 0.5f + -0.5f * screenRatioWtH * Mathf.Tan(viewPortAngle*Mathf.Deg2Rad);
 						viewPort2D.y = Mathf.Clamp(viewPort2D.y , 0.035f, 0.965f);
 					}
 				}
@@ -116,7 +116,7 @@ public class DirectionMarker : MonoBehaviour {
 						viewPort2D.y = 0.5f;
 					}
 					else{
-						viewPort2D.y = 0.5f + 0.5f * screenRatioWtH * Mathf.Tan(viewPortAngle*0.0174532924f);
+						viewPort2D.y = 0.5f + 0.5f * screenRatioWtH * Mathf.Tan(viewPortAngle*Mathf.Deg2Rad);
 						viewPort2D.y = Mathf.Clamp(viewPort2D.y , 0.035f, 0.965f);
 					}
 				}
@@ -128,7 +128,7 @@ public class DirectionMarker : MonoBehaviour {
 						viewPort2D.x = 0.5f;
 					}
 					else{
-						viewPort2D.x = 0.5f + -0.5f * screenRatioHtW / Mathf.Tan(viewPortAngle*0.0174532924f);
+						viewPort2D.x = 0.5f + -0.5f * screenRatioHtW / Mathf.Tan(viewPortAngle*Mathf.Deg2Rad);
 						viewPort2D.x = Mathf.Clamp(viewPort2D.x , 0.023f, 0.978f);
 					}
 				}
