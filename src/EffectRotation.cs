@@ -40,29 +40,29 @@ public class EffectRotation : MonoBehaviour {
 		// corner at ±0.65.
 		if (currentLocationValue <= 1)
 		{
-			localPos.x = 0.65f;
-			localPos.z = currentLocationValue * 1.3f - 0.65f;
+			localPos.x = distanceFromCenter;
+			localPos.z = currentLocationValue * 1.3f - distanceFromCenter;
 			
 			transform.localPosition = localPos;
 		}
 		else if (currentLocationValue <= 2)
 		{
-			localPos.z = 0.65f;
-			localPos.x = 0.65f - 1.3f * (currentLocationValue - 1);
+			localPos.z = distanceFromCenter;
+			localPos.x = distanceFromCenter - 1.3f * (currentLocationValue - 1);
 
 			transform.localPosition = localPos;
 		}
 		else if (currentLocationValue <= 3)
 		{
-			localPos.x = -0.65f;
-			localPos.z = 0.65f - 1.3f * (currentLocationValue - 2);
+			localPos.x = -distanceFromCenter;
+			localPos.z = distanceFromCenter - 1.3f * (currentLocationValue - 2);
 			
 			transform.localPosition = localPos;
 		}
 		else
 		{
-			localPos.z = -0.65f;
-			localPos.x = 1.3f * (currentLocationValue - 3) - 0.65f;
+			localPos.z = -distanceFromCenter;
+			localPos.x = 1.3f * (currentLocationValue - 3) - distanceFromCenter;
 			
 			transform.localPosition = localPos;
 		}

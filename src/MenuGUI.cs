@@ -641,12 +641,11 @@ public class MenuGUI : MonoBehaviour
 
     /// <summary>
     /// All eight player objects are created once under the main camera and kept inactive. Adding
-    /// and removing players only toggles them. This loop is fixed at 8 while the arrays use
-    /// PlayerInfo.MaxAllowedPlayers, so the two must match.
+    /// and removing players only toggles them.
     /// </summary>
     void SpawnPlayers()
     {
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < PlayerInfo.MaxAllowedPlayers; i++)
         {
             players[i] = (GameObject)Instantiate(PlayerPrefab, comp_MainCamera_Transform.position + comp_MainCamera_Transform.forward, Quaternion.identity);
             players[i].transform.parent = comp_MainCamera_Transform;
