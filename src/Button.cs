@@ -42,8 +42,8 @@ public class Button : MonoBehaviour {
 		yield return new WaitForSeconds(0.4f);
 
 		// The effect is placed in world space and is not parented to the button.
-		Transform effect = Instantiate(effectToPlay,
-		                               effectPos,
-		                               Quaternion.Euler(effectAngle, 0.0f, 0.0f)) as Transform;
+		Instantiate(effectToPlay,
+		            effectPos,
+		            Quaternion.Euler(effectAngle, 0.0f, 0.0f));
 	}
 }

@@ -41,8 +41,8 @@ public class DirectionMarker : MonoBehaviour {
 			comp_Arena = GameObject.FindGameObjectWithTag("Arena");
 			lastWidth = Screen.width;
 			lastHeight = Screen.height;
-			screenRatioHtW = (float)Screen.height / (float)Screen.width;
-			screenRatioWtH = (float)Screen.width / (float)Screen.height;
+			screenRatioHtW = (float)Screen.height / Screen.width;
+			screenRatioWtH = (float)Screen.width / Screen.height;
 			
 	}
 	
@@ -54,8 +54,8 @@ public class DirectionMarker : MonoBehaviour {
 			// Ratios are refreshed whenever the width or the height changes.
 			if(lastWidth != Screen.width || lastHeight != Screen.height)
 			{
-				screenRatioHtW = (float)Screen.height / (float)Screen.width;
-				screenRatioWtH = (float)Screen.width / (float)Screen.height;
+				screenRatioHtW = (float)Screen.height / Screen.width;
+				screenRatioWtH = (float)Screen.width / Screen.height;
 				lastWidth = Screen.width;
 				lastHeight = Screen.height;
 			}

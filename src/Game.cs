@@ -960,9 +960,7 @@ public class Game : MonoBehaviour
 		float buttonWidth = 102f * uniformRatio;
 		float buttonHeight = 55f * heightRatio;
 		float pause_buttonWidth = 27f * uniformRatio;
-		float pause_buttonWidth2 = buttonWidth;
 		float pause_buttonHeight = 55f * heightRatio;
-		float pause_buttonHeight2 = pause_buttonWidth;
 		float buttonSquareSide = 46f * uniformRatio;
 		float buttonSpacer = 10f * uniformRatio;
 
@@ -1024,10 +1022,10 @@ public class Game : MonoBehaviour
 		r_ChangeArenaButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.615f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
 		r_ChangePlayersButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.84f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
 
-		r_Pause_ResumeGameButton = new Rect(pause_buttonHeight2, 10f + Screen.height * (0.39f) - pause_buttonHeight * 0.5f, pause_buttonWidth2, pause_buttonHeight);
-		r_Pause_PlayAgainButton = new Rect(pause_buttonHeight2, 10f + Screen.height * (0.54f) - pause_buttonHeight * 0.5f, pause_buttonWidth2, pause_buttonHeight);
-		r_Pause_ChangeArenaButton = new Rect(pause_buttonHeight2, 10f + Screen.height * (0.69f) - pause_buttonHeight * 0.5f, pause_buttonWidth2, pause_buttonHeight);
-		r_Pause_ChangePlayersButton = new Rect(pause_buttonHeight2, 10f + Screen.height * (0.84f) - pause_buttonHeight * 0.5f, pause_buttonWidth2, pause_buttonHeight);
+		r_Pause_ResumeGameButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.39f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
+		r_Pause_PlayAgainButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.54f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
+		r_Pause_ChangeArenaButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.69f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
+		r_Pause_ChangePlayersButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.84f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
 
 		r_CountdownLabel = RectBuilder.Get(countdownLabelX, countdownLabelY, Screen.width, Screen.height, RectBuilder.Alignment.MiddleCenter);
 

@@ -167,12 +167,12 @@ public class MenuGUI : MonoBehaviour
         lastScreenWidth = Screen.width;
         lastScreenHeight = Screen.height;
 
-        float resizeRatioX = Mathf.Clamp((float)Screen.width / StandardResolutionWidth, 0f, MaxResolutionRatio);
-        float resizeRatioY = Mathf.Clamp((float)Screen.height / StandardResolutionHeight, 0f, MaxResolutionRatio);
+        float resizeRatioX = Mathf.Clamp(Screen.width / StandardResolutionWidth, 0f, MaxResolutionRatio);
+        float resizeRatioY = Mathf.Clamp(Screen.height / StandardResolutionHeight, 0f, MaxResolutionRatio);
         // Credits use the unclamped ratio so the text keeps filling a panel that is the full
         // screen height. At 1080 rows this gives 2.4 instead of 1.5, so the font is 40 rather than
         // 25.
-        float unclampedResizeRatioY = (float)Screen.height / StandardResolutionHeight;
+        float unclampedResizeRatioY = Screen.height / StandardResolutionHeight;
 
         //Resize font
         MenuGameNameLabelSkin.label.fontSize = (int)(38f * resizeRatioY);
