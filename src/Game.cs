@@ -959,7 +959,7 @@ public class Game : MonoBehaviour
 		float scoreBoardButtonWidth = 55f * uniformRatio;
 		float buttonWidth = 102f * uniformRatio;
 		float buttonHeight = 55f * heightRatio;
-		float pause_buttonWidth = 27f * uniformRatio;
+		float buttonX = 27f * uniformRatio;
 		float pause_buttonHeight = 55f * heightRatio;
 		float buttonSquareSide = 46f * uniformRatio;
 		float buttonSpacer = 10f * uniformRatio;
@@ -1014,18 +1014,18 @@ public class Game : MonoBehaviour
 			c_PlayerScores[i] = Color.white;
 		}
 
-		r_Sound = new Rect(pause_buttonWidth, 10f + Screen.height * 0.15f - buttonSquareSide * 0.5f, buttonSquareSide, buttonSquareSide);
-		r_SoundSlider = new Rect(pause_buttonWidth, 10f + Screen.height * 0.3f - buttonHeight * 0.5f, buttonWidth, buttonHeight);
-		r_Fullscreen = new Rect(pause_buttonWidth + buttonSpacer + buttonSquareSide, 10f + Screen.height * 0.15f - buttonSquareSide * 0.5f, buttonSquareSide, buttonSquareSide);
+		r_Sound = new Rect(buttonX, 10f + Screen.height * 0.15f - buttonSquareSide * 0.5f, buttonSquareSide, buttonSquareSide);
+		r_SoundSlider = new Rect(buttonX, 10f + Screen.height * 0.3f - buttonHeight * 0.5f, buttonWidth, buttonHeight);
+		r_Fullscreen = new Rect(buttonX + buttonSpacer + buttonSquareSide, 10f + Screen.height * 0.15f - buttonSquareSide * 0.5f, buttonSquareSide, buttonSquareSide);
 
-		r_PlayAgainButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.39f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
-		r_ChangeArenaButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.615f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
-		r_ChangePlayersButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.84f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
+		r_PlayAgainButton = new Rect(buttonX, 10f + Screen.height * (0.39f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
+		r_ChangeArenaButton = new Rect(buttonX, 10f + Screen.height * (0.615f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
+		r_ChangePlayersButton = new Rect(buttonX, 10f + Screen.height * (0.84f) - buttonHeight * 0.5f, buttonWidth, buttonHeight);
 
-		r_Pause_ResumeGameButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.39f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
-		r_Pause_PlayAgainButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.54f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
-		r_Pause_ChangeArenaButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.69f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
-		r_Pause_ChangePlayersButton = new Rect(pause_buttonWidth, 10f + Screen.height * (0.84f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
+		r_Pause_ResumeGameButton = new Rect(buttonX, 10f + Screen.height * (0.39f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
+		r_Pause_PlayAgainButton = new Rect(buttonX, 10f + Screen.height * (0.54f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
+		r_Pause_ChangeArenaButton = new Rect(buttonX, 10f + Screen.height * (0.69f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
+		r_Pause_ChangePlayersButton = new Rect(buttonX, 10f + Screen.height * (0.84f) - pause_buttonHeight * 0.5f, buttonWidth, pause_buttonHeight);
 
 		r_CountdownLabel = RectBuilder.Get(countdownLabelX, countdownLabelY, Screen.width, Screen.height, RectBuilder.Alignment.MiddleCenter);
 

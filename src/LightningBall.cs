@@ -7,7 +7,7 @@ public class LightningBall : MonoBehaviour
 	AudioSource comp_AudioSource;
 	
 	public float PushForce = 10.0f;
-	private string tagP = "Player";
+	private string playerTag = "Player";
 	
 	// Use this for initialization
 	void Start()
@@ -17,7 +17,7 @@ public class LightningBall : MonoBehaviour
 
 	
 	void OnCollisionEnter(Collision collision){
-	if(collision.gameObject.tag == tagP){
+	if(collision.gameObject.tag == playerTag){
 		comp_AudioSource.Play();
 		
 		playerTriggered = collision.gameObject.GetComponent<Player>();

@@ -196,13 +196,13 @@ public class MenuGUI : MonoBehaviour
         float verticalMargin = 10f * resizeRatioY;
         float size_WideButtons_Width = 155f * resizeRatioX;
         float size_Buttons_Height = 55f * resizeRatioY;
-        float size_BackButton = 23f * resizeRatioY + size_Buttons_Height;
-        float size_AddRemovePlayerButtons_Height = 20f * resizeRatioX;
+        float size_MainButtons_Step = 23f * resizeRatioY + size_Buttons_Height;
+        float size_AddRemovePlayerButtons_Spacing = 20f * resizeRatioX;
         float size_AddRemovePlayerButtons_Width = 155f * resizeRatioX;
         float size_AddRemovePlayerButtons = size_Buttons_Height;
         float size_SmallButtons = 65f * resizeRatioX;
         float size_AdvancedOptionsPanel_Height = 160f * resizeRatioY;
-        float x_PlayerSelectionButtons = Screen.width * 0.5f;
+        float size_AdvancedOptionsTitle_Width = Screen.width * 0.5f;
         float size_PlayerSelectionButtons_Label_Height = 50f * resizeRatioY;
         float size_AdvancedOptionsLabel_Width = 110f * resizeRatioX;
         float size_AdvancedOptionsLabel_Height = size_SmallButtons;
@@ -216,8 +216,8 @@ public class MenuGUI : MonoBehaviour
         //Main menu
         r_Main_CubeArenaLabel = new Rect(horizontalMargin, verticalMargin, 400f * resizeRatioX, 65f * resizeRatioY);
         r_Main_OptionsButton = new Rect(horizontalMargin, Screen.height - verticalMargin - size_Buttons_Height, size_WideButtons_Width, size_Buttons_Height);
-        r_Main_HowToButton = new Rect(horizontalMargin, r_Main_OptionsButton.y - size_BackButton, size_WideButtons_Width, size_Buttons_Height);
-        r_Main_PlayButton = new Rect(horizontalMargin, r_Main_HowToButton.y - size_BackButton, size_WideButtons_Width, size_Buttons_Height);
+        r_Main_HowToButton = new Rect(horizontalMargin, r_Main_OptionsButton.y - size_MainButtons_Step, size_WideButtons_Width, size_Buttons_Height);
+        r_Main_PlayButton = new Rect(horizontalMargin, r_Main_HowToButton.y - size_MainButtons_Step, size_WideButtons_Width, size_Buttons_Height);
         // Starts one screen height plus 10 above the top, fully hidden. UpdateMovingGUI slides it
         // down to y = 0 when shown.
         r_Main_Credits = new Rect(0, -Screen.height - 10f, Screen.width, Screen.height);
@@ -229,8 +229,8 @@ public class MenuGUI : MonoBehaviour
         r_Main_CreditsLabel = new Rect(size_HTB_DescriptionLabel_Margin, size_CreditsLabel_MarginY, r_Main_Credits.width - 2 * size_HTB_DescriptionLabel_Margin, r_Main_Credits.height - size_CreditsLabel_MarginY);
         gc_Main_CreditsTooltip = new GUIContent(string.Empty, s_Main_CreditsTooltip);
         r_Main_Fullscreen = new Rect(Screen.width - horizontalMargin - size_Buttons_Height, verticalMargin, size_Buttons_Height, size_Buttons_Height);
-        r_Main_Sound = new Rect(Screen.width - horizontalMargin - size_Buttons_Height * 2f - size_AddRemovePlayerButtons_Height, verticalMargin, size_Buttons_Height, size_Buttons_Height);
-        r_Main_SoundSlider = new Rect(Screen.width - horizontalMargin - size_Buttons_Height * 2f - size_AddRemovePlayerButtons_Height * 2 - size_WideButtons_Width, verticalMargin + size_Buttons_Height * 0.5f - MenuFullscreenButtonSkin.horizontalSlider.fixedHeight * 0.5f, size_WideButtons_Width, size_Buttons_Height * 0.5f);
+        r_Main_Sound = new Rect(Screen.width - horizontalMargin - size_Buttons_Height * 2f - size_AddRemovePlayerButtons_Spacing, verticalMargin, size_Buttons_Height, size_Buttons_Height);
+        r_Main_SoundSlider = new Rect(Screen.width - horizontalMargin - size_Buttons_Height * 2f - size_AddRemovePlayerButtons_Spacing * 2 - size_WideButtons_Width, verticalMargin + size_Buttons_Height * 0.5f - MenuFullscreenButtonSkin.horizontalSlider.fixedHeight * 0.5f, size_WideButtons_Width, size_Buttons_Height * 0.5f);
         // Starts 2 pixels past the right edge, so it is hidden. DrawMainGUI draws it only while x
         // <= Screen.width.
         r_Main_HowToBox = new Rect(Screen.width + 2f, Screen.height - verticalMargin - size_HowToBox_Height, size_HowToBox_Width, size_HowToBox_Height);
@@ -255,11 +255,11 @@ public class MenuGUI : MonoBehaviour
         r_AdvancedOptions_ExitButton = new Rect(r_AdvancedOptions_Box.width * 0.5f - size_SmallButtons * 0.5f, r_AdvancedOptions_Box.height - size_SmallButtons - 5, size_SmallButtons, size_SmallButtons);
         // This rect and the ones after it are relative to the panel group. The game time column is
         // centred at 22% of the panel width and the respawn column at 78%.
-        r_AdvancedOptions_GameTimeLabel = new Rect((r_AdvancedOptions_Box.width * 0.22f) - x_PlayerSelectionButtons * 0.5f, r_AdvancedOptions_Box.height * 0.02f, x_PlayerSelectionButtons, size_PlayerSelectionButtons_Label_Height);
+        r_AdvancedOptions_GameTimeLabel = new Rect((r_AdvancedOptions_Box.width * 0.22f) - size_AdvancedOptionsTitle_Width * 0.5f, r_AdvancedOptions_Box.height * 0.02f, size_AdvancedOptionsTitle_Width, size_PlayerSelectionButtons_Label_Height);
         r_AdvancedOptions_GameTimeValue = new Rect((r_AdvancedOptions_Box.width * 0.22f) - size_AdvancedOptionsLabel_Width * 0.5f, r_AdvancedOptions_GameTimeLabel.yMax + size_AdvancedOptionsLabel_Height * 0.2f, size_AdvancedOptionsLabel_Width, size_AdvancedOptionsLabel_Height);
         r_AdvancedOptions_GameTime_Sub = new Rect(r_AdvancedOptions_GameTimeValue.x - size_SmallButtons * 1.35f, r_AdvancedOptions_GameTimeValue.y, size_SmallButtons, size_SmallButtons);
         r_AdvancedOptions_GameTime_Add = new Rect(r_AdvancedOptions_GameTimeValue.xMax + size_SmallButtons * 0.35f, r_AdvancedOptions_GameTimeValue.y, size_SmallButtons, size_SmallButtons);
-        r_AdvancedOptions_RespawnTimeLabel = new Rect((r_AdvancedOptions_Box.width * 0.78f) - x_PlayerSelectionButtons * 0.5f, r_AdvancedOptions_GameTimeLabel.y, x_PlayerSelectionButtons, size_PlayerSelectionButtons_Label_Height);
+        r_AdvancedOptions_RespawnTimeLabel = new Rect((r_AdvancedOptions_Box.width * 0.78f) - size_AdvancedOptionsTitle_Width * 0.5f, r_AdvancedOptions_GameTimeLabel.y, size_AdvancedOptionsTitle_Width, size_PlayerSelectionButtons_Label_Height);
         r_AdvancedOptions_RespawnTimeValue = new Rect((r_AdvancedOptions_Box.width * 0.78f) - size_AdvancedOptionsLabel_Width * 0.5f, r_AdvancedOptions_GameTimeValue.y, size_AdvancedOptionsLabel_Width, size_AdvancedOptionsLabel_Height);
         r_AdvancedOptions_RespawnTime_Sub = new Rect(r_AdvancedOptions_RespawnTimeValue.x - size_SmallButtons * 1.35f, r_AdvancedOptions_GameTimeValue.y, size_SmallButtons, size_SmallButtons);
         r_AdvancedOptions_RespawnTime_Add = new Rect(r_AdvancedOptions_RespawnTimeValue.xMax + size_SmallButtons * 0.35f, r_AdvancedOptions_GameTimeValue.y, size_SmallButtons, size_SmallButtons);
@@ -267,8 +267,8 @@ public class MenuGUI : MonoBehaviour
         //Player selection
         r_PlayerSelection_ToArenaSelection = r_ArenaSelection_ToMainMenu;
         r_PlayerSelection_ToGame = r_ArenaSelection_ToPlayerSelection;
-        r_PlayerSelection_RemovePlayer = new Rect(Screen.width * 0.5f - size_AddRemovePlayerButtons_Height - size_AddRemovePlayerButtons_Width, Screen.height - verticalMargin - size_AddRemovePlayerButtons, size_AddRemovePlayerButtons_Width, size_AddRemovePlayerButtons);
-        r_PlayerSelection_AddPlayer = new Rect(Screen.width * 0.5f + size_AddRemovePlayerButtons_Height, Screen.height - verticalMargin - size_AddRemovePlayerButtons, size_AddRemovePlayerButtons_Width, size_AddRemovePlayerButtons);
+        r_PlayerSelection_RemovePlayer = new Rect(Screen.width * 0.5f - size_AddRemovePlayerButtons_Spacing - size_AddRemovePlayerButtons_Width, Screen.height - verticalMargin - size_AddRemovePlayerButtons, size_AddRemovePlayerButtons_Width, size_AddRemovePlayerButtons);
+        r_PlayerSelection_AddPlayer = new Rect(Screen.width * 0.5f + size_AddRemovePlayerButtons_Spacing, Screen.height - verticalMargin - size_AddRemovePlayerButtons, size_AddRemovePlayerButtons_Width, size_AddRemovePlayerButtons);
         r_PlayerSelection_PressKey = new Rect(Screen.width * 0.15f, Screen.height * 0.33f, Screen.width * 0.7f, Screen.height * 0.33f);
         r_PlayerSelection_KeysMappedTooltip = new Rect(0, Screen.height - verticalMargin - size_Buttons_Height * 2, Screen.width, size_Buttons_Height);
         gc_PlayerSelection_KeysTooltip = new GUIContent(s_PlayerSelection_ToGame, s_PlayerSelection_KeysTooltip);
