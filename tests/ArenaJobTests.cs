@@ -10,7 +10,7 @@ public class ArenaJobTests
 	static string Countdown() { DrawnControl c = Engine.Drawn.FirstOrDefault(d => d.Skin == "Countdown"); return c == null ? null : c.Text; }
 
 	[Fact]
-	public void Job15_Start_SpawnsPlayersFadesInCountsDownThenActs()
+	public void Start_SpawnsPlayersFadesInCountsDownThenActs()
 	{
 		Play.ToPlayerSelection();
 		Material[] colours = Object.FindObjectOfType<MenuGUI>().PlayerStandardMaterials;
@@ -53,7 +53,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job16_Control_SpinsReversingAtEachPressAndDrivesWhileHeld()
+	public void Control_SpinsReversingAtEachPressAndDrivesWhileHeld()
 	{
 		Game game = Play.StartGame();
 		Rigidbody body = P(game, 0).Comp_RigidBody;
@@ -70,7 +70,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job17_FloorJoint_HingedAtRestUnjointedByMoveOrCollisionArenaCircles()
+	public void FloorJoint_HingedAtRestUnjointedByMoveOrCollisionArenaCircles()
 	{
 		Game game = Play.StartGame();
 		Rigidbody arena = GameObject.FindGameObjectWithTag("Arena").rigidbody;
@@ -102,7 +102,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job18_Hit_PushesByStoredSpeedPlaysPunchAndEffectUnlessProtected()
+	public void Hit_PushesByStoredSpeedPlaysPunchAndEffectUnlessProtected()
 	{
 		Game game = Play.StartGame();
 		P(game, 1).AddPowerup(Powerup.SpawnProtection, 2.5f);
@@ -122,7 +122,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job19_DeathAndScore_SelfFallLosesTwoRespawnsProtected()
+	public void DeathAndScore_SelfFallLosesTwoRespawnsProtected()
 	{
 		Game game = Play.StartGame();
 		Player player = P(game, 1);
@@ -148,7 +148,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job20_PlayerBoxes_ShowNameScoreAndKeyInTheirColour()
+	public void PlayerBoxes_ShowNameScoreAndKeyInTheirColour()
 	{
 		Game game = Play.StartGame();
 		DrawnControl[] boxes = Engine.Drawn.Where(c => c.Kind == "Box" && c.Skin == "PlayerInfoBox").ToArray();
@@ -158,7 +158,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job21_Timer_CountsDownFromGameTimeAndEndsTheGameAtZero()
+	public void Timer_CountsDownFromGameTimeAndEndsTheGameAtZero()
 	{
 		Game game = Play.StartGame(15);
 		Assert.Contains("0:15", Play.Texts());
@@ -171,7 +171,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job22_GameOver_ScoresHighestFirstMenuSlidesInCameraOrbitsStanding()
+	public void GameOver_ScoresHighestFirstMenuSlidesInCameraOrbitsStanding()
 	{
 		Game game = Play.StartGame(15);
 		P(game, 0).Comp_Transform.position = new Vector3(30f, -25f, 0f);
@@ -193,7 +193,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job23_Pause_ReturnStopsTimeMenuSlidesInResumeCountsDown()
+	public void Pause_ReturnStopsTimeMenuSlidesInResumeCountsDown()
 	{
 		Game game = Play.StartGame();
 		Engine.Run(0.5f);
@@ -215,7 +215,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job24_PlayAgain_FadesResetsEverythingAndCountsDownAgain()
+	public void PlayAgain_FadesResetsEverythingAndCountsDownAgain()
 	{
 		Game game = Play.StartGame(15);
 		Vector3 cameraStart = Camera.main.transform.position;
@@ -238,7 +238,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job25_BackToMenu_PlayerSettingsAndArenaSelectionLoadTheMenuThere()
+	public void BackToMenu_PlayerSettingsAndArenaSelectionLoadTheMenuThere()
 	{
 		Play.StartGame();
 		Play.Press(KeyCode.Return);
@@ -259,7 +259,7 @@ public class ArenaJobTests
 	}
 
 	[Fact]
-	public void Job26_PowerupSpawn_AtEachPointNextAfterDelayClearedByReset()
+	public void PowerupSpawn_AtEachPointNextAfterDelayClearedByReset()
 	{
 		Game game = Play.StartGame(15);
 		Engine.Run(5.1f);

@@ -6,7 +6,7 @@ using Xunit;
 public class MenuJobTests
 {
 	[Fact]
-	public void Job01_Start_OpensBlackAndFadesIntoMainMenu()
+	public void Start_OpensBlackAndFadesIntoMainMenu()
 	{
 		Scenes.Register();
 		InterSceneOptions.TargetMenu = MenuGUI.Menu.Main;
@@ -24,7 +24,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job02_HowToPlay_SlidesInAndPagesWrappingBothWays()
+	public void HowToPlay_SlidesInAndPagesWrappingBothWays()
 	{
 		Play.Menu();
 		Play.Click("HOW TO PLAY");
@@ -46,7 +46,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job03_TestKeys_ListsHeldKeysAndClosesOnEscape()
+	public void TestKeys_ListsHeldKeysAndClosesOnEscape()
 	{
 		Play.Menu();
 		Play.Click("TEST KEYS");
@@ -64,7 +64,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job04_Credits_TooltipOnHoverPanelSlidesInAndHides()
+	public void Credits_TooltipOnHoverPanelSlidesInAndHides()
 	{
 		Play.Menu();
 		DrawnControl arrow = Play.Skinned("Down")[0];
@@ -79,7 +79,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job05_Sound_SliderSetsVolumeAndSkinShowsOffAtZero()
+	public void Sound_SliderSetsVolumeAndSkinShowsOffAtZero()
 	{
 		Play.Menu();
 		Play.Click(Play.Skinned("Sound")[0]);
@@ -105,7 +105,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job06_Fullscreen_TogglesAndLaysOutAgainInMenuAndGame()
+	public void Fullscreen_TogglesAndLaysOutAgainInMenuAndGame()
 	{
 		Play.Menu();
 		Play.Click(Play.Skinned("Fullscreen")[0]);
@@ -132,7 +132,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job07_ArenaSelection_CameraMovesToChosenArenaArrowsWrapBackAndGo()
+	public void ArenaSelection_CameraMovesToChosenArenaArrowsWrapBackAndGo()
 	{
 		Play.Menu();
 		Play.Click("PLAY");
@@ -159,7 +159,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job08_PlayerCount_WithinTwoAndArenaLimitCubesMoveAndCountIsCut()
+	public void PlayerCount_WithinTwoAndArenaLimitCubesMoveAndCountIsCut()
 	{
 		Play.ToPlayerSelection();
 		Assert.False(Play.Find("-1 Player").Enabled);
@@ -181,7 +181,7 @@ public class MenuJobTests
 		Assert.False(Play.Find("+1 Player").Enabled);
 	}
 	[Fact]
-	public void Job09_Keys_CapturedTakenFromOthersBannedIgnoredCancelledAndSaved()
+	public void Keys_CapturedTakenFromOthersBannedIgnoredCancelledAndSaved()
 	{
 		Play.ToPlayerSelection();
 		Play.Click(Play.Skinned("Keys")[0]);
@@ -209,7 +209,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job10_Colours_NextFreeColourOnCubeAndIndicatorAndSaved()
+	public void Colours_NextFreeColourOnCubeAndIndicatorAndSaved()
 	{
 		Play.ToPlayerSelection();
 		MenuGUI gui = Object.FindObjectOfType<MenuGUI>();
@@ -223,7 +223,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job11_AdvancedOptions_SlideDownStepWithinBoundsAndSave()
+	public void AdvancedOptions_SlideDownStepWithinBoundsAndSave()
 	{
 		Play.ToPlayerSelection();
 		Play.Click(Play.Skinned("AdvancedOptionsButton")[0]);
@@ -249,7 +249,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job12_Play_HandsSettingsToTheGameAndLoadsThatArena()
+	public void Play_HandsSettingsToTheGameAndLoadsThatArena()
 	{
 		Play.ToPlayerSelection();
 		Material[] colours = Object.FindObjectOfType<MenuGUI>().PlayerStandardMaterials;
@@ -276,7 +276,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job13_SavedSettings_ComeBackWhenTheMenuStartsAgain()
+	public void SavedSettings_ComeBackWhenTheMenuStartsAgain()
 	{
 		Play.ToPlayerSelection(() =>
 		{
@@ -296,7 +296,7 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void Job14_MenuButton_PlaysItsEffectAtItsPlaceAfterADelay()
+	public void MenuButton_PlaysItsEffectAtItsPlaceAfterADelay()
 	{
 		Play.Menu();
 		Engine.Click(87f, 256f);

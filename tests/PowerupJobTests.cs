@@ -8,7 +8,7 @@ public class PowerupJobTests
 	static Player P(Game game, int i) { return game.Players[i]; }
 
 	[Fact]
-	public void Job27_Ghost_SeeThroughOnLayer11ForTenSeconds()
+	public void Ghost_SeeThroughOnLayer11ForTenSeconds()
 	{
 		Game game = Play.StartGame();
 		Play.Take(game, "Ghost", P(game, 0));
@@ -21,7 +21,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job28_Darkness_OtherPlayersFadeInAndOutForFiveSeconds()
+	public void Darkness_OtherPlayersFadeInAndOutForFiveSeconds()
 	{
 		Game game = Play.StartGame();
 		Play.Take(game, "Darkness", P(game, 0));
@@ -41,7 +41,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job29_DoubleHitForce_DoublesForcesWithTrailForTenSeconds()
+	public void DoubleHitForce_DoublesForcesWithTrailForTenSeconds()
 	{
 		Game game = Play.StartGame();
 		Play.Take(game, "DoubleHitForce", P(game, 0));
@@ -55,7 +55,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job30_FastForceLoad_HalvesDividerWithTrailForTenSeconds()
+	public void FastForceLoad_HalvesDividerWithTrailForTenSeconds()
 	{
 		Game game = Play.StartGame();
 		Play.Take(game, "FastForceLoad", P(game, 0));
@@ -68,7 +68,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job31_QuadDamage_FourTimesForceQuarterDividerForSixSeconds()
+	public void QuadDamage_FourTimesForceQuarterDividerForSixSeconds()
 	{
 		Game game = Play.StartGame();
 		Play.Take(game, "QuadDamage", P(game, 0));
@@ -83,7 +83,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job32_Slap_ThrowsUpOthersNotSpawnProtected()
+	public void Slap_ThrowsUpOthersNotSpawnProtected()
 	{
 		Game game = Play.StartGame();
 		P(game, 1).AddPowerup(Powerup.SpawnProtection, 2.5f);
@@ -100,7 +100,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job33_SlowDown_OthersMoveForceDropsWithTrailForFiveSeconds()
+	public void SlowDown_OthersMoveForceDropsWithTrailForFiveSeconds()
 	{
 		Game game = Play.StartGame();
 		Play.Take(game, "SlowDown", P(game, 0));
@@ -114,7 +114,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job34_PowerupRules_NotHeldTwiceEndOnTimeAndAtOnceOnDeathOrReset()
+	public void PowerupRules_NotHeldTwiceEndOnTimeAndAtOnceOnDeathOrReset()
 	{
 		Game game = Play.StartGame(30);
 		Play.Take(game, "QuadDamage", P(game, 0));
@@ -141,7 +141,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job35_DirectionMarker_ArrowAtScreenEdgeInPlayerColourWhenOffScreen()
+	public void DirectionMarker_ArrowAtScreenEdgeInPlayerColourWhenOffScreen()
 	{
 		Game game = Play.StartGame();
 		SpriteRenderer arrow = P(game, 0).Comp_DirectionMarker.GetComponent<SpriteRenderer>();
@@ -159,7 +159,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job36_LightningBall_UnjointsPushesAwayAndSounds()
+	public void LightningBall_UnjointsPushesAwayAndSounds()
 	{
 		Game game = Play.StartGame();
 		LightningBall ball = Object.FindObjectOfType<LightningBall>();
@@ -173,7 +173,7 @@ public class PowerupJobTests
 	}
 
 	[Fact]
-	public void Job37_MovingParts_TurnSpinWalkCircleAndEffectsEnd()
+	public void MovingParts_TurnSpinWalkCircleAndEffectsEnd()
 	{
 		Game game = Play.StartGame();
 		Engine.Run(5.1f);
