@@ -126,12 +126,12 @@ public class Game : MonoBehaviour
 	private Rect r_BlackScreen;
 
 	private Rect[] r_PlayerInfoBoxes;
-	private Rect[] r_PlayerScores = new Rect[Tools.PlayerInfo.MaxAllowedPlayers];
+	private Rect[] r_PlayerScores = new Rect[PlayerInfo.MaxAllowedPlayers];
 
 	private Color storedGUIColor = Color.clear;
-	private Color[] c_PlayerScores = new Color[Tools.PlayerInfo.MaxAllowedPlayers];
+	private Color[] c_PlayerScores = new Color[PlayerInfo.MaxAllowedPlayers];
 
-	private string[] s_PlayerScores = new string[Tools.PlayerInfo.MaxAllowedPlayers];
+	private string[] s_PlayerScores = new string[PlayerInfo.MaxAllowedPlayers];
 	private string s_MenuKeyLabel = "'ENTER' to open Menu";
 	private string s_Countdown3 = "3";
 	private string s_Countdown2 = "2";
